@@ -1,0 +1,6 @@
+namespace TELRAVIK.UpdateWizard.Common
+{
+    public interface IResourceUtils
+    {
+    }
+}

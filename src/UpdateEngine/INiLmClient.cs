@@ -1,0 +1,7 @@
+namespace TELRAVIK.UpdateWizard.UpdateEngine
+{
+    public interface INiLmClient
+    {
+        bool HasServiceAgreement();
+    }
+}

@@ -1,0 +1,6 @@
+namespace TELRAVIK.UpdateWizard.UpdateEngine
+{
+    public interface INotifyManager
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TELRAVIK.UpdateWizard.UpdatePresentation
+{
+    public enum RelaunchLocation
+    {
+        Preferences
+    }
+}

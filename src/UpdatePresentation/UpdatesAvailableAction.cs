@@ -1,0 +1,12 @@
+namespace TELRAVIK.UpdateWizard.UpdatePresentation
+{
+    public enum UpdatesAvailableAction
+    {
+        None,
+        ShowUpdatesNow,
+        RemindMeLater,
+        Closed,
+        NotificationFailed,
+        UseToastDisplay
+    }
+}

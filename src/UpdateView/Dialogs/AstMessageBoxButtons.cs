@@ -1,0 +1,10 @@
+namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
+{
+    public enum AstMessageBoxButtons
+    {
+        OK,
+        YesNo,
+        YesNoCancel,
+        YesNoDefaultNo
+    }
+}

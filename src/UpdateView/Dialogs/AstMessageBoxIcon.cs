@@ -1,0 +1,9 @@
+namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
+{
+    public enum AstMessageBoxIcon
+    {
+        Warning,
+        Question,
+        Information
+    }
+}

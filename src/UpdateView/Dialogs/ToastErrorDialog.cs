@@ -1,0 +1,25 @@
+using System.Windows.Forms;
+using TELRAVIK.UpdateWizard.Common;
+
+namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
+{
+    /// <summary>
+    /// The toast for a background check that keeps failing, with the choice to stop these alerts.
+    /// </summary>
+    public class ToastErrorDialog : ToastDialog
+    {
+        private readonly CheckBox continueAlerting = new CheckBox { Checked = true, AutoSize = true };
+
+        public ToastErrorDialog(string message, string title)
+            : base(message, title)
+        {
+            continueAlerting.Text = ResourceUtils.GetResourceString("Toast_ContinueAlerting");
+            Body.Controls.Add(continueAlerting);
+        }
+
+        public bool ContinueAlerting
+        {
+            get { return continueAlerting.Checked; }
+        }
+    }
+}

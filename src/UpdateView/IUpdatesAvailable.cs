@@ -1,0 +1,9 @@
+using TELRAVIK.UpdateWizard.UpdatePresentation;
+
+namespace TELRAVIK.UpdateWizard.UpdateView
+{
+    public interface IUpdatesAvailable
+    {
+        UpdatesAvailableAction Show(string title, string message);
+    }
+}
