@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using Microsoft.Win32;
 using TELRAVIK.UpdateWizard.Common;
 using TELRAVIK.UpdateWizard.UpdateEngine;
@@ -37,15 +39,17 @@ namespace TELRAVIK.UpdateWizard.Tests
             ServerUrl = new Uri(Server + "/").AbsoluteUri;
             Registry.SetValue(Products, "Acquire", "2.0");
             Registry.SetValue(Products, "Plotter", "1.0");
+            // Each call of Main registers its handler: keep none of earlier tests'
+            ThreadExceptionEventHandler handler = (ThreadExceptionEventHandler)Delegate.CreateDelegate(typeof(ThreadExceptionEventHandler), typeof(UpdateServiceExe.UpdateServiceExe), "ThreadHandler");
+            for (int i = 0; i < 9; i++)
+                Application.ThreadException -= handler;
         }
 
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\TELRAVIK", false);
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\TELRAVIK", false);
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Policies\TELRAVIK", false);
-            Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Control\Lsa\FipsAlgorithmPolicy", false);
-            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System", false);
+            foreach (string key in new[] { @"SOFTWARE\TELRAVIK", @"SOFTWARE\Policies\TELRAVIK", @"SYSTEM\CurrentControlSet\Control\Lsa\FipsAlgorithmPolicy", @"SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System" })
+                Registry.LocalMachine.DeleteSubKeyTree(key, false);
         }
 
         protected string Cache(string file)
@@ -71,8 +75,9 @@ namespace TELRAVIK.UpdateWizard.Tests
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            return ((IPEndPoint)listener.LocalEndpoint).Port;
+            return port;
         }
 
         private class Starter : UpdateServiceStarter

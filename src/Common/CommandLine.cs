@@ -3,9 +3,6 @@ using TELRAVIK.UpdateWizard.UpdatePresentation;
 
 namespace TELRAVIK.UpdateWizard.Common
 {
-    /// <summary>
-    /// Switches: /log FILE, /newinstall, /autoupdate, /background, /location NAME.
-    /// </summary>
     public class CommandLine : ICommandLine
     {
         public bool IsLogging { get { return LogfilePath != null; } }

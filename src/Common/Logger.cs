@@ -4,9 +4,6 @@ using System.IO;
 
 namespace TELRAVIK.UpdateWizard.Common
 {
-    /// <summary>
-    /// Writes the log file while Enabled, and keeps the last lines in memory for the crash file.
-    /// </summary>
     public class Logger : ILogger
     {
         private const int MiniLogLines = 50;

@@ -2,9 +2,6 @@ using Microsoft.Win32;
 
 namespace TELRAVIK.UpdateWizard.Common
 {
-    /// <summary>
-    /// The user's state lives under HKCU, the policies under HKLM.
-    /// </summary>
     public class RegistryUtils : IRegistryUtils
     {
         public const string UserKey = @"HKEY_CURRENT_USER\Software\TELRAVIK\UpdateService";

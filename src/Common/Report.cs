@@ -4,9 +4,6 @@ using System.IO;
 
 namespace TELRAVIK.UpdateWizard.Common
 {
-    /// <summary>
-    /// Queues error entries and writes them to UpdateConstants.ReportFileName on Submit.
-    /// </summary>
     public class Report : IReport
     {
         private readonly IRegistryUtils regUtils;

@@ -3,11 +3,7 @@ using System.IO;
 
 namespace TELRAVIK.UpdateWizard.Common
 {
-    /// <summary>
-    /// Holds a lock on a file named after the instance; a second process that asks while the lock
-    /// is held is not the first instance. A file lock is used because it reaches across processes
-    /// on every runtime this runs on.
-    /// </summary>
+    // A file lock, held while the instance runs, as it reaches across processes on every runtime
     public class SingleInstance : IDisposable
     {
         public enum Uniqueness { Session }

@@ -6,9 +6,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// The state of the background check, in the user's registry values.
-    /// </summary>
     public class BackgroundChecker : IBackgroundChecker
     {
         // A failing check alerts once the last success is this old

@@ -5,10 +5,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// The installed products: each value under HKLM\SOFTWARE\TELRAVIK\Products names a product and
-    /// holds its version.
-    /// </summary>
     public class InstalledSoftwareInfo : IInstalledSoftwareInfo
     {
         private const string ProductsKey = @"SOFTWARE\TELRAVIK\Products";

@@ -3,9 +3,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// Asks the licence manager whether this computer has a service agreement.
-    /// </summary>
     public class NiLmClient : INiLmClient
     {
         private const string Product = "UpdateService";

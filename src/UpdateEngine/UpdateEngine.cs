@@ -10,10 +10,6 @@ using TELRAVIK.UpdateWizard.UpdatePresentation;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// Checks the server's catalog for updates to the installed products and downloads them into
-    /// the cache, a folder an update. The session file lists the updates of an unfinished download.
-    /// </summary>
     public class UpdateEngine : IUpdateEngine
     {
         private readonly IUpdateConfig config;

@@ -3,9 +3,6 @@ using System.Xml.Linq;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// One update of the server's catalog: an &lt;update&gt; element whose attributes are these fields.
-    /// </summary>
     public class UpdateInfo
     {
         public UpdateInfo(XElement update)

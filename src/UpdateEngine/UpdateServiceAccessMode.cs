@@ -2,10 +2,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateEngine
 {
-    /// <summary>
-    /// Policies can disable the service or make it informational only (nothing is downloaded);
-    /// without a service agreement only critical updates are downloaded.
-    /// </summary>
     public class UpdateServiceAccessMode : IUpdateServiceAccessMode
     {
         private readonly INiLmClient nilmClient;

@@ -1,8 +1,5 @@
 namespace TELRAVIK.UpdateWizard.UpdatePresentation
 {
-    /// <summary>
-    /// Hands the engine's download progress to the presenter.
-    /// </summary>
     public class ProgressReport
     {
         public IUpdateServicePresenter Presenter { get; set; }

@@ -7,10 +7,6 @@ using TELRAVIK.UpdateWizard.UpdateEngine;
 
 namespace TELRAVIK.UpdateWizard.UpdatePresentation
 {
-    /// <summary>
-    /// Decides at start-up, in order, which of the starter view's messages to show and whether the
-    /// main window runs.
-    /// </summary>
     public class UpdateServiceStarterPresenter : IUpdateServiceStarterPresenter
     {
         private readonly IUpdateEngine engine;

@@ -10,9 +10,6 @@ using TELRAVIK.UpdateWizard.UpdateView.Dialogs;
 
 namespace TELRAVIK.UpdateWizard.UpdateView
 {
-    /// <summary>
-    /// The list of updates, the buttons, the status line and the progress bar.
-    /// </summary>
     public class UpdateServiceWindow : XtraUserControl, IUpdateServiceView
     {
         private readonly ListView list = new ListView { Dock = DockStyle.Fill, View = View.Details, CheckBoxes = true, FullRowSelect = true };

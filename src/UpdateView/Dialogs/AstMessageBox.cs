@@ -6,10 +6,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
 {
-    /// <summary>
-    /// The service's message box: an icon, an optional bold header, the text and the buttons. The
-    /// toasts and the options dialog are built on its layout.
-    /// </summary>
     public class AstMessageBox : XtraForm
     {
         protected readonly FlowLayoutPanel Body = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Dock = DockStyle.Fill, Padding = new Padding(10) };

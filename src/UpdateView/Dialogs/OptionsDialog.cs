@@ -4,9 +4,6 @@ using TELRAVIK.UpdateWizard.UpdateEngine;
 
 namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
 {
-    /// <summary>
-    /// The automatic check and its interval; OK writes them to the options, Cancel leaves them.
-    /// </summary>
     public class OptionsDialog : AstMessageBox
     {
         private readonly IUpdateOptions options;

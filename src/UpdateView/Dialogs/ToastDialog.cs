@@ -4,9 +4,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
 {
-    /// <summary>
-    /// A toast in the corner of the screen: OK shows the updates now, Ignore reminds later.
-    /// </summary>
     public class ToastDialog : AstMessageBox
     {
         public ToastDialog(string message)

@@ -3,9 +3,6 @@ using TELRAVIK.UpdateWizard.Common;
 
 namespace TELRAVIK.UpdateWizard.UpdateView.Dialogs
 {
-    /// <summary>
-    /// The toast for a background check that keeps failing, with the choice to stop these alerts.
-    /// </summary>
     public class ToastErrorDialog : ToastDialog
     {
         private readonly CheckBox continueAlerting = new CheckBox { Checked = true, AutoSize = true };
