@@ -267,9 +267,10 @@ namespace TELRAVIK.UpdateWizard.Tests
             int requests = 0;
             new Thread(() =>
             {
-                for (; requests < 2; requests++)
+                while (requests < 2)
                 {
                     HttpListenerContext context = proxy.GetContext();
+                    requests++;
                     context.Response.StatusCode = 407;
                     context.Response.Close();
                 }
