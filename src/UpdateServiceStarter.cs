@@ -252,9 +252,7 @@ namespace TELRAVIK.UpdateWizard.UpdateServiceExe
 
             bool useHeader = true;
 
-            // The result is cast directly to DialogResult, so the AstMessageBox result values must
-            // line up with DialogResult.
-            return (DialogResult)AstMessageBox.Show(
+            return AstMessageBox.Show(
                 ResourceUtils.GetResourceString("AskForCredentialsMessage"),
                 null,
                 AstMessageBoxIcon.Warning,
@@ -368,7 +366,7 @@ namespace TELRAVIK.UpdateWizard.UpdateServiceExe
 
             // Only Yes returns true. No and Cancel both return false, so callers cannot tell them
             // apart.
-            return (DialogResult)AstMessageBox.Show(
+            return AstMessageBox.Show(
                 string.Format(ResourceUtils.GetResourceString("NewInstallToastBody"), System.Environment.NewLine),
                 null,
                 icon,
@@ -582,7 +580,7 @@ namespace TELRAVIK.UpdateWizard.UpdateServiceExe
             // session.
             AstMessageBoxButtons buttons = AstMessageBoxButtons.YesNoDefaultNo;
 
-            return (DialogResult)AstMessageBox.Show(
+            return AstMessageBox.Show(
                 ResourceUtils.GetResourceString("ResumeSessionMessage"),
                 null,
                 icon,
